@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Sound states for the player, either standing still or moving.
+/// </summary>
+public enum PlayerSound
+{
+    Idle,
+    Moving
+}
