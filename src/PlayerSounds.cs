@@ -1,13 +1,6 @@
 using System;
 using UnityEngine;
 
-public enum PlayerSound
-{
-    
-    Idle,
-    Moving
-}
-
 public class PlayerSounds : MonoBehaviour
 {
     public AudioClip startSound;
