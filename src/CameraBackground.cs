@@ -19,10 +19,10 @@ public class CameraBackground : MonoBehaviour
     /// </summary>
     void LateUpdate() {
         if (isInterior) {
-            cam.backgroundColor = Color.Lerp(pastExteriorColor, presentExteriorColor, MultiverseManager.instance.a);
+            cam.backgroundColor = Color.Lerp(pastInteriorColor, presentInteriorColor, MultiverseManager.instance.a);
             return;
         }
 
-        cam.backgroundColor = Color.Lerp(pastInteriorColor, presentInteriorColor, MultiverseManager.instance.a);
+        cam.backgroundColor = Color.Lerp(pastExteriorColor, presentExteriorColor, MultiverseManager.instance.a);
     }
 }
