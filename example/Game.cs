@@ -87,7 +87,7 @@ public static class Game
     public static string Status()
     {
         string status = $"t={Time.time:0.00} scene={SceneManager.GetActiveScene().name}";
-        if (player)
+        if (player && MultiverseManager.instance)
         {
             var body = player.GetComponent<Rigidbody2D>();
             status += $" pos={body.position} vel={new Vector2(body.linearVelocityX, body.linearVelocityY)}"
