@@ -267,7 +267,6 @@ namespace UnityEngine.SceneManagement
             if (requested is not Scene scene) return;
             requested = null;
             foreach (var o in Engine.objects.Where(o => !o.kept)) Object.Destroy(o);
-            Engine.objects.RemoveAll(o => o.Dead);
             active = scene;
             Debug.output($"Loaded scene {scene.name}");
             buildList[scene.buildIndex].build();
