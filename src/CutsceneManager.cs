@@ -62,6 +62,7 @@ public class CutsceneManager : MonoBehaviour
     IEnumerator ExplosionWaiting() {
         yield return new WaitForSeconds(explosionTime);
         explosionRunning = false;
+        textRunningTime = 1000f;
         NextText(-1);
     }
     

@@ -15,7 +15,7 @@ public class Exit : MonoBehaviour
         if (other.gameObject.layer == LayerMask.NameToLayer("Player")) {
             // A failure while loading is logged, so touching the exit never throws.
             try {
-                MultiverseManager.instance.NextLevel();
+                MultiverseManager.instance.NextLevel(nextScene);
             } catch (Exception) {
                 Debug.Log("Exit couldn't load scene.");
             }

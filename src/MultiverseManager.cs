@@ -114,11 +114,11 @@ public class MultiverseManager : MonoBehaviour
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 
-    public void NextLevel()
+    public void NextLevel(string sceneName)
     {
         now = TimeEra.present;
         a = 1f;
-        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex + 1);
+        SceneManager.LoadScene(sceneName);
     }
 
     private void Peek()

@@ -49,6 +49,11 @@ public class PlayerController : MonoBehaviour
         jumpAction.canceled += OnJumpReleased;
     }
 
+    private void OnDestroy() {
+        jumpAction.started -= OnJumpPressed;
+        jumpAction.canceled -= OnJumpReleased;
+    }
+
     void Update() {
         UpdateAnimations();
         bool isGrounded = IsGrounded();
@@ -104,8 +109,9 @@ public class PlayerController : MonoBehaviour
     private void Jump() {
         rigidbody2d.linearVelocityY = jumpForce;
         canLowerJumpVelocity = true;
-        // Clears the coyote window, so one press cannot jump twice.
+        // Clears the coyote window and the press, so one press cannot jump twice.
         groundDecay = 0;
+        jumpInputDecay = 0;
 
         visualAnimator.SetBool(AnimationJumpingProperty, true);
     }

@@ -191,6 +191,8 @@ namespace UnityEngine
                 if (!routine.owner.Dead) Resume(routine);
             }
             Broadcast("LateUpdate");
+            foreach (var script in objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(s => s.Dead && !pending.Contains(s)).ToList())
+                Call(script, "OnDestroy");
             objects.RemoveAll(o => o.Dead);
             foreach (var o in objects) o.components.RemoveAll(c => c.Dead);
             if (!Application.quit) SceneManagement.SceneManager.LoadRequested();
@@ -223,7 +225,11 @@ namespace UnityEngine
 
         static void Send(MonoBehaviour script, string message, params object[] args)
         {
-            if (script.Dead || !script.gameObject.activeSelf) return;
+            if (!script.Dead && script.gameObject.activeSelf) Call(script, message, args);
+        }
+
+        static void Call(MonoBehaviour script, string message, params object[] args)
+        {
             script.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 ?.Invoke(script, BindingFlags.DoNotWrapExceptions, null, args, null);
         }

@@ -110,6 +110,11 @@ public class JobTests : GameTest
         Assert.Equal("Final", SceneManager.GetActiveScene().name);
         Run("-");
         Assert.Equal(TimeEra.present, MultiverseManager.now);
+        Start("Level");
+        GameObject.Find("Exit").GetComponent<Exit>().nextScene = "Intro";
+        Place(58, 0.5f);
+        Run("right", 20);
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
     }
 
     [Fact]

@@ -34,7 +34,7 @@ public class JumpRules : GameTest
         {
             Start("Level");
             Run("-", 3);
-            Press("space");
+            Run("space", 30);
             while (Body.linearVelocityY > 0 || Body.position.y > height) Run("-");
             Run("space", 12);
             Assert.Equal(jumps, Body.linearVelocityY > 0);
