@@ -72,8 +72,7 @@ public class CutsceneManager : MonoBehaviour
     /// </summary>
     private string ShrinkText(string text, float time) {
         int letterCount = Mathf.Clamp(Mathf.FloorToInt(time * textPerSecond), 0, text.Length);
-        string subtext = text.Substring(0, letterCount);
-        return subtext;
+        return text.Substring(0, letterCount);
     }
 
     private string GetCurrentText() {
@@ -85,10 +84,7 @@ public class CutsceneManager : MonoBehaviour
             return textExplosion;
         // Index within textPresent, after the past lines and the one explosion slot.
         if (currentText - textPast.Length - 1 < textPresent.Length)
-        {
-            var i = currentText - textPast.Length - 1;
-            return textPresent[i];
-        }
+            return textPresent[currentText - textPast.Length - 1];
 
         return "";
     }
@@ -100,32 +96,30 @@ public class CutsceneManager : MonoBehaviour
         if (explosionRunning)
             return;
         
-        string currentText = GetCurrentText();
-        string shrinkenText = ShrinkText(currentText, textRunningTime);
+        string blockText = GetCurrentText();
+        string shownText = ShrinkText(blockText, textRunningTime);
         // The first press only finishes the current block.
-        if (shrinkenText != currentText)
+        if (shownText != blockText)
         {
             textRunningTime = 1000f;
             return;
         }
         
-        // The field is written through this, because a local variable of the same name holds the
-        // text.
-        this.currentText++;
+        currentText++;
         textRunningTime = startTime;
         
-        if (this.currentText < textPast.Length)
+        if (currentText < textPast.Length)
         {
             animator.SetBool(AnimatorExplosionProperty, false);
         }
-        else if (this.currentText == textPast.Length)
+        else if (currentText == textPast.Length)
         {
             animator.SetBool(AnimatorExplosionProperty, true);
             explosionRunning = true;
             audioSource.PlayOneShot(explosionClip);
             StartCoroutine(ExplosionWaiting());
         }
-        else if (this.currentText - textPast.Length - 1 < textPresent.Length)
+        else if (currentText - textPast.Length - 1 < textPresent.Length)
         {
             animator.SetBool(AnimatorExplosionProperty, true);
         }
