@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.InputSystem;
 
 public class FollowCamera : MonoBehaviour
 {
@@ -6,14 +7,14 @@ public class FollowCamera : MonoBehaviour
     [SerializeField] private Transform target;
     [SerializeField] private float smoothingTime = 0.25f;
     private Vector3 cameraVelocity = new Vector3(0.0f, 0.0f, 0.0f);
-    private UnityEngine.InputSystem.InputAction moveAction;
+    private InputAction moveAction;
 
     [SerializeField] float maxCameraLookahead = 5f;
     float maxCameraDistance = 8.5f;
 
     void Start()
     {
-        moveAction = UnityEngine.InputSystem.InputSystem.actions.FindAction("Move");
+        moveAction = InputSystem.actions.FindAction("Move");
     }
 
     void LateUpdate()

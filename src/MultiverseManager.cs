@@ -99,8 +99,8 @@ public class MultiverseManager : MonoBehaviour
             }
             ResetLevel();
         }
-        pastEffect.weight = (1f - a);
-        presentEffect.weight = (a);
+        pastEffect.weight = 1f - a;
+        presentEffect.weight = a;
 
         timer += Time.deltaTime;
         ShowTimeText();
@@ -185,8 +185,7 @@ public class MultiverseManager : MonoBehaviour
                 // fade finishes.
                 SwitchTimeEras(now == TimeEra.past ? TimeEra.present : TimeEra.past);
             }
-            float rawValue = Mathf.SmoothStep(fromA, toA, progress);
-            SetVisibility(rawValue);
+            SetVisibility(Mathf.SmoothStep(fromA, toA, progress));
 
             debugText.text = $"{fromA} -[{a:f2}]-> {toA}";
             oldProgress = progress;

@@ -41,8 +41,8 @@ public class PlayerController : MonoBehaviour
     void Start()
     {
         rigidbody2d = GetComponent<Rigidbody2D>();
-        moveAction = UnityEngine.InputSystem.InputSystem.actions.FindAction("Move");
-        jumpAction = UnityEngine.InputSystem.InputSystem.actions.FindAction("Jump");
+        moveAction = InputSystem.actions.FindAction("Move");
+        jumpAction = InputSystem.actions.FindAction("Jump");
         
         // Jump input is buffered through callbacks, so a press between frames is still seen.
         jumpAction.started += OnJumpPressed;
